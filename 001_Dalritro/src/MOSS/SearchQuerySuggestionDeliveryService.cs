@@ -1,0 +1,8 @@
+namespace Dalritro.MOSS {
+    using System.Web.Services;
+    using System.Web.Services.Protocols;
+    
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Web.Services", "4.0.30319.1")]
+    public delegate void GetQuerySuggestionsCompletedEventHandler(object sender, GetQuerySuggestionsCompletedEventArgs e);
+}

@@ -1,0 +1,306 @@
+using System;
+using Microsoft.Office.Interop.Outlook;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Collections.Generic;
+
+
+namespace Dalritro
+{
+public class OutlookConnector
+	{
+		
+		
+		public OutlookConnector()
+		{
+		}
+		public string saveEmail(string _details)
+		{
+			Application objApp_Original = null;
+			NameSpace olNamespace = null;
+			MAPIFolder oFolder = null;
+			string strRetPath = "";
+			string strSplitSaveBy = "---GALDEVEL---";
+			string strPI = "";
+			
+			try
+			{
+                objApp_Original = new Application();
+                olNamespace = objApp_Original.GetNamespace("MAPI");
+                olNamespace.Logon(null, null, false, false);
+				
+			}
+			catch
+			{
+				// The result is empty when Outlook cannot be started or the MAPI logon fails.
+				return "";
+			}
+			object result = null;
+			Items Folderitems = null;
+			string mDate= null;
+			
+			
+			string details = _details;
+			string strFolder = "";
+			if ((details.ToLower().Contains("/archives") == true))
+			{
+				try
+				{
+					oFolder = olNamespace.GetDefaultFolder(OlDefaultFolders.olPublicFoldersAllPublicFolders).Folders["Archives"];
+				}
+				catch
+				{
+					try
+					{
+						Explorer expName = objApp_Original.ActiveExplorer();
+						// If the public "Archives" folder cannot be opened, the first store of the
+						// session is used.
+						oFolder = expName.Session.Folders.GetFirst();
+					}
+					catch
+					{
+						return "";
+					}
+				}
+				
+			}
+			else
+			{
+				try
+				{
+					oFolder = olNamespace.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
+				}
+				catch
+				{
+					return "";
+				}
+				
+			}
+			
+			// The request holds the folder path and subject before "---GALDEVEL---" and the received
+			// time after it; without the separator this Substring throws.
+			string strSubject = _details.Substring(0, _details.IndexOf(strSplitSaveBy));
+			try
+			{
+				strSubject = strSubject.Substring(strSubject.LastIndexOf("/") + 1);
+			}
+			catch
+			{
+			}
+			
+			// The default result is the fixed HTML path, which is overwritten on every save.
+			string strSaveAs = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Dalritro\GALDEVEL\emailmessage.html";
+			strRetPath = strSaveAs;
+			try
+			{
+				strFolder = _details.Substring((_details.IndexOf("/Inbox/") + 7));
+			}
+			catch
+			{
+				strFolder = _details;
+			}
+			try
+			{
+				// This keeps the path up to and including the slash before "/?", so the loop below
+				// consumes every segment; "Sub/Deeper/?x" becomes "Sub/Deeper/".
+				strFolder = strFolder.Substring(0, (strFolder.IndexOf("/?") + 1));
+			}
+			catch
+			{
+				strFolder = "InBox";
+			}
+			try
+			{
+				int pos = strFolder.IndexOf("/");
+				
+				// Each segment before a slash opens a subfolder of the current folder; the loop
+				// stops when no slash is left.
+				while ((pos > 0))
+				{
+					
+					oFolder = oFolder.Folders[strFolder.Substring(0, pos)];
+					strFolder = strFolder.Remove(0, pos + 1);
+					pos = strFolder.IndexOf("/");
+				}
+				
+				Folderitems = oFolder.Items;
+				strSubject = strSubject.Replace("Fw: ", "");
+				strSubject = strSubject.Replace("FW: ", "");
+				strSubject = strSubject.Replace("Fwd: ", "");
+				strSubject = strSubject.Replace("FWD: ", "");
+				strSubject = strSubject.Replace("Re: ", "");
+				strSubject = strSubject.Replace("RE: ", "");
+				
+				
+				strPI = _details.Substring(0,_details.IndexOf(strSplitSaveBy));
+			try
+			{
+				// Text after the last " : " names the attachment to save.
+				strPI = strPI.Substring(strPI.LastIndexOf(" : ") + 3);
+			}
+			catch
+			{
+			}
+			// A name containing "pi:" means no attachment, so the whole message is saved as HTML.
+			if(strPI.ToLower().Contains("pi:"))
+			{
+				strPI = "";
+			}
+				try
+				{
+					// This drops the " :" suffix that carries the attachment name, leaving only
+					// the subject.
+					strSubject = strSubject.Remove(strSubject.LastIndexOf(" :"));
+				}
+				catch
+				{
+				}
+				
+				// Single quotes are doubled so the subject fits inside the quoted Find filter.
+				string strSearch = "[Subject] = '" + strSubject.Replace("'", "''") + "'";
+				result = Folderitems.Find(strSearch);
+				
+				if ((result != null))
+				{
+					while ((result != null))
+					{
+						MailItem tItem = result as MailItem;
+						
+						var _with1 = tItem;
+						string strPlus1 = "";
+						string strMinus1 = "";
+						string strEmaildate = "";
+						try
+						{
+							DateTime CheckExists = _with1.ReceivedTime;
+							strEmaildate = Convert.ToString(_with1.ReceivedTime);
+							DateTime dEmail = Convert.ToDateTime(_details.Substring((_details.IndexOf(strSplitSaveBy) + strSplitSaveBy.Length)));
+							mDate = Convert.ToString(dEmail);
+							strMinus1 = Convert.ToString(dEmail.Subtract(TimeSpan.FromHours(1)));
+							strPlus1 = Convert.ToString(dEmail.AddHours(1));
+							
+
+	
+							if (_with1 != null)
+							{
+								// Times are compared as strings in the current culture's format,
+								// and the request time or one hour either side is accepted. For a
+								// request of 10:00:00, only 09:00:00, 10:00:00 and 11:00:00 match,
+								// to the second.
+								if ((strEmaildate == mDate | strEmaildate == strMinus1 | strEmaildate == strPlus1))
+								{
+									if(!String.IsNullOrEmpty(strPI))
+									{
+										Attachments attchments = _with1.Attachments;
+										// Outlook collections are 1-based, so the index runs from
+										// 1 to Count.
+										for (int i = 1; i <= attchments.Count; i++) 
+										{
+											try {
+												var att = (Attachment)attchments[i];
+												// Attachment names are compared without regard to
+												// case.
+												if (strPI.ToLower() == att.FileName.ToLower())
+												{
+													strSaveAs = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Dalritro\GALDEVEL\" + att.FileName;
+													
+													att.SaveAsFile(strSaveAs);
+													strRetPath = strSaveAs;
+												}
+											} catch {
+											}
+									
+										}
+									}
+									else
+									{
+										tItem.SaveAs(strSaveAs, OlSaveAsType.olHTML);
+										strSubject = tItem.Subject;
+										strFolder = Convert.ToString(tItem.ReceivedTime);
+										strRetPath = "";
+										break;
+									}
+									break;
+								}
+							}
+						}
+						catch (System.Exception)
+						{
+						}
+						result = Folderitems.FindNext();
+					}
+				}
+				else
+				{
+					// When Find returns nothing, every item in the folder is scanned and compared
+					// against the subject with its prefixes still in place.
+					foreach (var item in oFolder.Items)
+							{
+						try
+						{
+							// Non-mail items fail this cast and are skipped by the catch below.
+							MailItem tItem = (MailItem) item;
+							
+							strSubject = _details.Substring(0, _details.IndexOf(strSplitSaveBy));
+							try
+							{
+								strSubject = strSubject.Substring(strSubject.LastIndexOf("/") + 1);
+							}
+							catch
+							{
+							}
+							string strPlus1 = "";
+							string strMinus1 = "";
+							string strEmaildate = "";
+							string CheckExists = "";
+							
+							if (tItem.Subject == strSubject)
+							{
+								CheckExists = Convert.ToString(tItem.ReceivedTime);
+								strEmaildate = Convert.ToString(tItem.ReceivedTime);
+								DateTime dEmail = Convert.ToDateTime(_details.Substring(_details.IndexOf(strSplitSaveBy) + strSplitSaveBy.Length));
+								mDate = Convert.ToString(dEmail);
+								strMinus1 = Convert.ToString(dEmail.Subtract(TimeSpan.FromHours(1)));
+								strPlus1 = Convert.ToString(dEmail.AddHours(1));
+								
+
+								
+								if (tItem != null)
+								{
+									if ((strEmaildate == mDate | strEmaildate == strMinus1 | strEmaildate == strPlus1))
+									{
+										tItem.SaveAs(strSaveAs, OlSaveAsType.olHTML);
+										strSubject = tItem.Subject;
+										strFolder = Convert.ToString(tItem.ReceivedTime);
+										strRetPath = strSaveAs;
+										break;
+									}
+								}
+							}
+							
+							
+						}
+						catch
+						{
+						}
+						
+					}
+				}
+				
+			}
+			catch (COMException)
+			{
+				strRetPath = "";
+			}
+			finally
+			{
+				olNamespace = null;
+				objApp_Original = null;
+				result = null;
+				oFolder = null;
+			}
+			return strRetPath;
+		}
+	}
+
+}
