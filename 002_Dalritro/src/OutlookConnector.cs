@@ -217,7 +217,7 @@ public class OutlookConnector
 										tItem.SaveAs(strSaveAs, OlSaveAsType.olHTML);
 										strSubject = tItem.Subject;
 										strFolder = Convert.ToString(tItem.ReceivedTime);
-										strRetPath = "";
+										strRetPath = strSaveAs;
 										break;
 									}
 									break;

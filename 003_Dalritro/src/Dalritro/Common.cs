@@ -159,6 +159,18 @@ namespace Dalritro
     }
 
     /// <summary>
+    /// Returns the first value that getElementsByTagName finds for the same arguments, or "" when
+    /// there is none.
+    /// </summary>
+    public string getElementByTagName(string _xml, string _tag, string _attr, string _attrvalue)
+    {
+      ArrayList tempxmlnodes = getElementsByTagName(_xml, _tag, _attr, _attrvalue);
+      if (tempxmlnodes.Count > 0)
+        return (string)tempxmlnodes[0];
+      return "";
+    }
+
+    /// <summary>
     /// Returns the value of attribute _attr for each &lt;_tag ...&gt; element, in document order.
     /// The tag must be followed by a space, so elements without attributes are never scanned.
     /// </summary>
@@ -271,6 +283,14 @@ namespace Dalritro
         string errorm = ex.Message;
         return new byte[1];
       }
+    }
+
+    /// <summary>
+    /// Writes the text to the file, replacing what was there.
+    /// </summary>
+    public void saveTextFile(string _filename, string _text)
+    {
+      System.IO.File.WriteAllText(_filename, _text);
     }
 
     /// <summary>

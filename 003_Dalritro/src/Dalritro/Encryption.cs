@@ -100,6 +100,18 @@ namespace Dalritro
 				return "Text failed to encrypt;";
 			}
 		}
+		public string encrypt(string _string, bool _hasfile)
+		{
+			if (! _hasfile)
+			{
+				return encrypt(_string);
+			}
+			Common common = new Common();
+			byte[] fileBytes = common.openFile(_string);
+			string cipherText = encrypt(System.Text.Encoding.UTF8.GetString(fileBytes));
+			common.saveTextFile(_string, cipherText);
+			return cipherText;
+		}
 		public string encryptname(string _name)
 		{
 			string passphrase = "NAME_PASSPHRASE_PLACEHOLDER";

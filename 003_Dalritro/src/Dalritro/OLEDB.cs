@@ -29,6 +29,8 @@ namespace Dalritro
 
         public OLEDB(string _connection, string _sql)
         {
+            connection = _connection;
+            sql = _sql;
             count = 0;
         }
 

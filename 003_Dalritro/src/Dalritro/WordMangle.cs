@@ -100,6 +100,25 @@ namespace Dalritro
 			{}
 			return remainder;
 		}
+		/// <summary>
+		/// The phrase's variants: the phrase itself, then the leading words that getName gives and
+		/// the rest that getPhrase gives, leaving out empty and repeated ones, so a single word
+		/// gives only itself.
+		/// </summary>
+		public ArrayList mangle(string _phrase)
+		{
+			setPhrase(_phrase);
+			ArrayList variants = new ArrayList();
+			foreach (string variant in new string[] { getPhrase(), getName(_phrase), getPhrase(_phrase) })
+			{
+				if (variant != "" && ! variants.Contains(variant))
+				{
+					variants.Add(variant);
+				}
+			}
+			setMangledArray(variants);
+			return variants;
+		}
 		private void setMangledArray(ArrayList _mangled)
 		{
 			mangled = _mangled;

@@ -287,7 +287,8 @@ namespace GALDEVELHostClient
             {
                 #pragma warning disable 168
                 int i = xml.IndexOf("<searchyourdesktop>");
-                // An index of 0 or -1 both fall through to building a new default document.
+                // An index of 0 or -1 both fall through to building a new default document, to
+                // which the node is then added when it is not one of the defaults.
                 if (i>0)
                 {
                     // 19 is the length of "<searchyourdesktop>", so the empty element lands
@@ -305,6 +306,10 @@ namespace GALDEVELHostClient
                             "\t\t<server></server>\r\n" +
                         "\t</searchyourdesktop>\r\n" +
                     "</Dalritro>";
+                    if (!xml.Contains("<"+_node+">"))
+                    {
+                        xml = xml.Insert(xml.IndexOf("<searchyourdesktop>") + 19, "\r\n\t\t<"+_node+"></"+_node+">");
+                    }
                 }
                 #pragma warning restore 168
             }
