@@ -1,0 +1,70 @@
+using System.Collections;
+using System.IO;
+using Xunit;
+
+namespace Dalritro.Tests
+{
+    public class EncryptionTests
+    {
+        [Fact]
+        public void FileEncryptedInPlaceDecryptsToTheSameText()
+        {
+            string path = Path.GetTempFileName();
+            string text = "<Dalritro>\r\n\t<searchyourdesktop>\r\n\t\t<pin>1234</pin>\r\n\t</searchyourdesktop>\r\n</Dalritro>";
+            File.WriteAllText(path, text);
+            Encryption encryption = new Encryption();
+
+            string cipherText = encryption.encrypt(path, true);
+
+            Assert.Equal(cipherText, File.ReadAllText(path));
+            Assert.DoesNotContain("1234", cipherText);
+            Assert.Equal(text, encryption.decrypt(path, true));
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void NameRoundTrips()
+        {
+            Encryption encryption = new Encryption();
+            string cipherName = encryption.encryptname("WORKSTATION-7");
+
+            Assert.NotEqual("WORKSTATION-7", cipherName);
+            Assert.Equal("WORKSTATION-7", encryption.decryptname(cipherName));
+        }
+
+        [Fact]
+        public void TextWithoutPassphraseIsNotDecrypted()
+        {
+            Assert.Equal("Passphrase cannot be located. String has not been decrypted",
+                new Encryption().decrypt("<Dalritro><pin>1234</pin></Dalritro>", false));
+        }
+    }
+
+    public class CommonTests
+    {
+        readonly Common common = new Common();
+
+        [Fact]
+        public void GetElementByTagNameGivesTheFirstValueOrEmpty()
+        {
+            string xml = "<results><count>2</count><item>one</item><items>no</items><item>two</item></results>";
+
+            Assert.Equal("one", common.getElementByTagName(xml, "item", "", ""));
+            Assert.Equal("", common.getElementByTagName(xml, "title", "", ""));
+        }
+
+        [Fact]
+        public void GetAttributeValuesReadsEachElementsAttribute()
+        {
+            ArrayList values = common.getAttributeValues("<doc><file id=\"5\" /><file id='7'>x</file></doc>", "file", "id");
+
+            Assert.Equal(new object[] { "5", "7" }, values.ToArray());
+        }
+
+        [Fact]
+        public void ToUTF8WritesListedCharactersAsEntities()
+        {
+            Assert.Equal("caf&#233; &#8364;5 &amp; <b>", common.toUTF8("café €5 &amp; <b>"));
+        }
+    }
+}
