@@ -111,7 +111,6 @@ namespace Microsoft.Office.Interop.Outlook
                 {
                     folders.Add(new MAPIFolder(folder));
                 }
-                folders.Sort((a, b) => string.CompareOrdinal(a.path, b.path));
                 return new Folders(folders);
             }
         }
