@@ -1,5 +1,4 @@
 namespace Dalritro.MOSS {
-    using System.ComponentModel;
     using System.Web.Services;
     using System.Web.Services.Protocols;
     
