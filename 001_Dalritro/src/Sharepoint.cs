@@ -292,7 +292,9 @@ namespace Dalritro
 			string results = _url;
 			if (_url != "")
 			{
-
+				// Closed in the finally block, also when the copy fails.
+				WebResponse _resp = null;
+				FileStream _fs = null;
 				try
 				{
 					if (_url != "")
@@ -312,7 +314,7 @@ namespace Dalritro
 						// Timeout is in milliseconds, so 5 seconds.
 						_req.Timeout = 5000;
 
-						WebResponse _resp = _req.GetResponse();
+						_resp = _req.GetResponse();
 						Stream _stream = _resp.GetResponseStream();
 
 						String _downloadFilePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
@@ -331,7 +333,7 @@ namespace Dalritro
 						}
 
 						// FileMode.Create overwrites an existing file of the same name.
-						FileStream _fs = new FileStream(_downloadFilePath, FileMode.Create, FileAccess.Write);
+						_fs = new FileStream(_downloadFilePath, FileMode.Create, FileAccess.Write);
 						BinaryWriter _bw = new BinaryWriter(_fs);
 						int _byte;
 						while ((_byte = _stream.ReadByte()) != -1)
@@ -346,6 +348,13 @@ namespace Dalritro
 				catch (Exception)
 				{
 					return "";
+				}
+				finally
+				{
+					if (_fs != null)
+						_fs.Close();
+					if (_resp != null)
+						_resp.Close();
 				}
 			}
 			else

@@ -88,12 +88,15 @@ public class OutlookConnector
 			{
 			}
 			
-			// The default result is the fixed HTML path, which is overwritten on every save.
+			// The fixed HTML path is overwritten on every save; the result stays empty until a
+			// message or attachment is saved.
 			string strSaveAs = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Dalritro\GALDEVEL\emailmessage.html";
-			strRetPath = strSaveAs;
+			strRetPath = "";
 			try
 			{
-				strFolder = _details.Substring((_details.IndexOf("/Inbox/") + 7));
+				// An archives request walks the path after its Archives segment, any other the path
+				// after Inbox.
+				strFolder = details.ToLower().Contains("/archives") ? _details.Substring(details.ToLower().IndexOf("/archives") + 10) : _details.Substring((_details.IndexOf("/Inbox/") + 7));
 			}
 			catch
 			{

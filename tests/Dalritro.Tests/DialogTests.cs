@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using GALDEVELHostClient;
 using Xunit;
 
@@ -35,7 +36,9 @@ namespace Dalritro.Tests
                     "</client><pin>1234</pin><password>s3cret</password></message>", galdevel.ReadLine());
             }
 
-            Assert.Contains("<client>" + Environment.MachineName + "</client>", new Encryption().decrypt(ClientXml, true));
+            XmlDocument stored = new XmlDocument();
+            stored.LoadXml(new Encryption().decrypt(ClientXml, true));
+            Assert.Equal(Environment.MachineName, stored.SelectSingleNode("/Dalritro/searchyourdesktop/client").InnerText);
             using (registrationF again = new registrationF())
             {
                 again.Show();
@@ -44,6 +47,21 @@ namespace Dalritro.Tests
                 Assert.Equal(server, Find<TextBox>(again, "galdevelServerText").Text);
                 Assert.True(Find<Button>(again, "buyNowButton").Visible);
             }
+        }
+
+        [Fact]
+        public void RegistrationWithoutAServerSavesAndCloses()
+        {
+            File.Delete(ClientXml);
+            registrationF form = new registrationF();
+            form.Show();
+            Find<TextBox>(form, "pinText").Text = "1234";
+            Find<TextBox>(form, "galdevelServerText").Text = "";
+
+            Find<Button>(form, "button1").PerformClick();
+
+            Assert.True(form.IsDisposed);
+            Assert.Contains("<pin>1234</pin>", new Encryption().decrypt(ClientXml, true));
         }
 
         [Fact]
@@ -60,6 +78,8 @@ namespace Dalritro.Tests
             }
 
             Find<Button>(form, "saveButton").PerformClick();
+
+            new XmlDocument().LoadXml(new Encryption().decrypt(ClientXml, true));
 
             using (exchangeF again = new exchangeF())
             {

@@ -54,6 +54,23 @@ namespace Dalritro.Tests
         }
 
         [Fact]
+        public void GetElementsByTagNameReturnsEachOfNeighbouringElements()
+        {
+            ArrayList values = common.getElementsByTagName("<doc><file id=\"1\" /><file id=\"2\" /><file id='3'>x</file></doc>", "file", "", "");
+
+            Assert.Equal(new object[] { "id=\"1\" ", "id=\"2\" ", "id='3'>x" }, values.ToArray());
+        }
+
+        [Fact]
+        public void AttributeFilterKeepsNestedChildElements()
+        {
+            string xml = "<doc><row id=\"4\">no</row><row id=\"5\"><b>x</b> and <br/>y</row></doc>";
+
+            Assert.Equal("<b>x</b> and <br/>y", common.getElementByTagName(xml, "row", "id", "5"));
+            Assert.Equal(new object[] { "no", "<b>x</b> and <br/>y" }, common.getElementsByTagName(xml, "row", "id", "").ToArray());
+        }
+
+        [Fact]
         public void GetAttributeValuesReadsEachElementsAttribute()
         {
             ArrayList values = common.getAttributeValues("<doc><file id=\"5\" /><file id='7'>x</file></doc>", "file", "id");

@@ -13,7 +13,9 @@ namespace Dalritro.Tests
         {
             string projects = Path.Combine(store, "Inbox", "Projects");
             Directory.CreateDirectory(projects);
-            Directory.CreateDirectory(Path.Combine(store, "Public Folders"));
+            string archived = Path.Combine(store, "Public Folders", "Archives", "Projects");
+            Directory.CreateDirectory(archived);
+            File.WriteAllText(Path.Combine(archived, "1.msg"), "Subject: Old plan\nReceived: 2026-11-03 08:00:00\n\nArchived.\n");
             File.WriteAllText(Path.Combine(projects, "1.msg"),
                 "Subject: Quarterly report\nReceived: 2026-12-01 10:00:00\nAttachment: budget.csv\n\nFigures <attached> & checked.\n");
             File.WriteAllText(Path.Combine(projects, "budget.csv"), "item,cost\nbolts,12\n");
@@ -60,6 +62,23 @@ namespace Dalritro.Tests
 
             Assert.EndsWith("emailmessage.html", path);
             Assert.Contains("<h1>RE: Holiday plans</h1>", Saved("emailmessage.html"));
+        }
+
+        [Fact]
+        public void ArchivedMessageIsFoundInItsSubfolder()
+        {
+            string time = new DateTime(2026, 11, 3, 8, 0, 0).ToString();
+            string path = new OutlookConnector().saveEmail("mapi://{store}/Mailbox/Archives/Projects/?id/Old plan---GALDEVEL---" + time);
+
+            Assert.EndsWith("emailmessage.html", path);
+            Assert.Contains("<h1>Old plan</h1>", Saved("emailmessage.html"));
+        }
+
+        [Fact]
+        public void UnknownMessageOrAttachmentGivesNoPath()
+        {
+            Assert.Equal("", new OutlookConnector().saveEmail("mapi://{store}/Mailbox/Inbox/Projects/?id/Minutes---GALDEVEL---" + received));
+            Assert.Equal("", new OutlookConnector().saveEmail("mapi://{store}/Mailbox/Inbox/Projects/?id/Quarterly report : plan.doc---GALDEVEL---" + received));
         }
 
         [Fact]

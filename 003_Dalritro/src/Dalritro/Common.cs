@@ -59,10 +59,10 @@ namespace Dalritro
             {
                 
             
-            // A matching close tag is looked for first. Only when none remains is the first "/>"
-            // used as the end of a self-closing tag.
+            // A matching close tag is looked for first. Only when none remains, or when this tag's
+            // own '>' is preceded by '/', is the first "/>" used as the end of a self-closing tag.
             end = newxml.IndexOf("</" + _tag + ">");
-            if (end > 0)
+            if (end > 0 && newxml.IndexOf("/>") != newxml.IndexOf(">") - 1)
             {
                 Closed = true;
             }
@@ -77,9 +77,9 @@ namespace Dalritro
               // Keeps the text between the tag name and the end marker. For newxml "a x=1>hi</a>"
               // and tag "a", end is 8, so this yields "x=1>hi".
               tagvalue = newxml.Substring(_tag.Length + 1, end - _tag.Length - 1);
-              // Moves newxml forward past the end marker, so the next IndexOf starts after this
-              // element.
-              newxml = newxml.Remove(0, end + 3);
+              // Moves newxml forward past the end marker ("/>" is two characters), so the next
+              // IndexOf starts after this element.
+              newxml = newxml.Remove(0, end + (Closed ? 3 : 2));
               // With no attribute filter, tagvalue keeps its attributes and the '>' in front of
               // the content.
               if (_attr.Length > 0)
@@ -111,16 +111,16 @@ namespace Dalritro
                         tagvalue = tagvalue.Remove(0, space + 1);
 
                       // Cuts out the close tag, which is "</" plus the name plus ">", that is
-                      // _tag.Length + 3 characters.
-                      end = tagvalue.IndexOf("</");
+                      // _tag.Length + 3 characters. A nested child's close tag is content and stays.
+                      end = tagvalue.IndexOf("</" + _tag + ">");
                       if (end >= 0)
                         tagvalue = tagvalue.Remove(end, _tag.Length + 3);
                       else
                       {
                         // A self-closing tag has no content, so everything from "/>" on is
-                        // dropped.
+                        // dropped; in a closed element a "/>" belongs to a nested child.
                         int EndTag = tagvalue.IndexOf("/>");
-                        if (EndTag >= 0)
+                        if (EndTag >= 0 && !Closed)
                             tagvalue = tagvalue.Remove(EndTag, tagvalue.Length - EndTag);
                       }
                     }
@@ -135,7 +135,7 @@ namespace Dalritro
                     if (space >= 0)
                       tagvalue = tagvalue.Remove(0, space + 1);
 
-                    end = tagvalue.IndexOf("</");
+                    end = tagvalue.IndexOf("</" + _tag + ">");
                     if (end >= 0)
                       tagvalue = tagvalue.Remove(end, _tag.Length + 3);
 

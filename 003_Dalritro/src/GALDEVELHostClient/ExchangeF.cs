@@ -241,7 +241,7 @@ namespace GALDEVELHostClient
                 }
                 else
                 {
-                    xml = "<?xml version=\u0001.0\"/>" + "\r\n" +
+                    xml = "<?xml version=\"1.0\"?>" + "\r\n" +
                     "<Dalritro>\r\n" +
                         "\t<searchyourdesktop>\r\n" +
                             "\t\t<pin></pin>\r\n" +

@@ -297,7 +297,7 @@ namespace GALDEVELHostClient
                 }
                 else
                 {
-                    xml = "<?xml version=\u0001.0\"/>" + "\r\n" +
+                    xml = "<?xml version=\"1.0\"?>" + "\r\n" +
                     "<Dalritro>\r\n" +
                         "\t<searchyourdesktop>\r\n" +
                             "\t\t<pin></pin>\r\n" +
@@ -352,7 +352,17 @@ namespace GALDEVELHostClient
             
             request = request + s + "</message></dalritro>";
 
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(galdevelServerText.Text);
+            HttpWebRequest webRequest;
+            // An empty or mistyped server address ends the registration as any other failure does.
+            try
+            {
+                webRequest = (HttpWebRequest)WebRequest.Create(galdevelServerText.Text);
+            }
+            catch (Exception)
+            {
+                Close();
+                return;
+            }
             
             webRequest.Method = "POST";
             webRequest.ContentType = "txt/xml";
