@@ -292,6 +292,7 @@ namespace Dalritro
 			string results = _url;
 			if (_url != "")
 			{
+
 				// Closed in the finally block, also when the copy fails.
 				WebResponse _resp = null;
 				FileStream _fs = null;
