@@ -64,10 +64,7 @@ namespace GALDEVELHostClient
                     ((IDisposable)common).Dispose();
                 }
 
-                if (encryption is IDisposable)
-                {
-                    ((IDisposable)encryption).Dispose();
-                }
+                encryption.Dispose();
 
                 constructed = true;
             }
@@ -211,9 +208,7 @@ namespace GALDEVELHostClient
             string xml = null;
             Common common = new Common();
             
-            #pragma warning disable 168
             Encryption encryption = new Encryption();
-            #pragma warning restore 168
             
             xml = String.Empty;
 
@@ -229,7 +224,6 @@ namespace GALDEVELHostClient
 
             if (!xml.Contains("<" + _node + ">"))
             {
-                #pragma warning disable 168
                 int i = xml.IndexOf("<searchyourdesktop>");
                 // An index of 0 or -1 both rebuild the default document, to which the node is
                 // then added when it is not one of the defaults.
@@ -255,7 +249,6 @@ namespace GALDEVELHostClient
                         xml = xml.Insert(xml.IndexOf("<searchyourdesktop>") + 19, "\r\n\t\t<" + _node + "></" + _node + ">");
                     }
                 }
-                #pragma warning restore 168
             }
 
             String s = common.getElementByTagName(xml, _node, "", "");
@@ -274,10 +267,7 @@ namespace GALDEVELHostClient
                 ((IDisposable)common).Dispose();
             }
 
-            if (encryption is IDisposable)
-            {
-                ((IDisposable)encryption).Dispose();
-            }
+            encryption.Dispose();
         }
 
         /// <summary>

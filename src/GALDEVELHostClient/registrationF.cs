@@ -26,9 +26,9 @@ namespace GALDEVELHostClient
         
         private Label label4;
         private TextBox galdevelServerText;
-        private Button button1;
-        private Button button2;
-        private Button button3;
+        private Button saveButton;
+        private Button closeButton;
+        private Button registerButton;
         private TextBox registrationText;
         private Label label5;
         private Button buyNowButton;
@@ -84,10 +84,7 @@ namespace GALDEVELHostClient
                     ((IDisposable)common).Dispose();
                 }
 
-                if (encryption is IDisposable)
-                {
-                    ((IDisposable)encryption).Dispose();
-                }
+                encryption.Dispose();
 
                 constructed = true;
             }
@@ -118,9 +115,9 @@ namespace GALDEVELHostClient
             label1 = new System.Windows.Forms.Label();
             label4 = new System.Windows.Forms.Label();
             galdevelServerText = new System.Windows.Forms.TextBox();
-            button1 = new System.Windows.Forms.Button();
-            button2 = new System.Windows.Forms.Button();
-            button3 = new System.Windows.Forms.Button();
+            saveButton = new System.Windows.Forms.Button();
+            closeButton = new System.Windows.Forms.Button();
+            registerButton = new System.Windows.Forms.Button();
             registrationText = new System.Windows.Forms.TextBox();
             label5 = new System.Windows.Forms.Label();
             buyNowButton = new System.Windows.Forms.Button();
@@ -183,27 +180,27 @@ namespace GALDEVELHostClient
             galdevelServerText.Size = new System.Drawing.Size(341, 20);
             galdevelServerText.TabIndex = 2;
             galdevelServerText.Text = "https://service.example/sydservice/GALDEVELServer.exe";
-            button1.Location = new System.Drawing.Point(300, 214);
-            button1.Name = "button1";
-            button1.Size = new System.Drawing.Size(75, 23);
-            button1.TabIndex = 3;
-            button1.Text = "Save";
-            button1.UseVisualStyleBackColor = true;
-            button1.Click += new System.EventHandler(button1_Click);
-            button2.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            button2.Location = new System.Drawing.Point(219, 214);
-            button2.Name = "button2";
-            button2.Size = new System.Drawing.Size(75, 23);
-            button2.TabIndex = 4;
-            button2.Text = "Close";
-            button2.UseVisualStyleBackColor = true;
-            button3.Location = new System.Drawing.Point(12, 214);
-            button3.Name = "button3";
-            button3.Size = new System.Drawing.Size(75, 23);
-            button3.TabIndex = 5;
-            button3.Text = "Register";
-            button3.UseVisualStyleBackColor = true;
-            button3.Click += new System.EventHandler(button3_Click);
+            saveButton.Location = new System.Drawing.Point(300, 214);
+            saveButton.Name = "saveButton";
+            saveButton.Size = new System.Drawing.Size(75, 23);
+            saveButton.TabIndex = 3;
+            saveButton.Text = "Save";
+            saveButton.UseVisualStyleBackColor = true;
+            saveButton.Click += new System.EventHandler(saveButton_Click);
+            closeButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            closeButton.Location = new System.Drawing.Point(219, 214);
+            closeButton.Name = "closeButton";
+            closeButton.Size = new System.Drawing.Size(75, 23);
+            closeButton.TabIndex = 4;
+            closeButton.Text = "Close";
+            closeButton.UseVisualStyleBackColor = true;
+            registerButton.Location = new System.Drawing.Point(12, 214);
+            registerButton.Name = "registerButton";
+            registerButton.Size = new System.Drawing.Size(75, 23);
+            registerButton.TabIndex = 5;
+            registerButton.Text = "Register";
+            registerButton.UseVisualStyleBackColor = true;
+            registerButton.Click += new System.EventHandler(registerButton_Click);
             registrationText.Location = new System.Drawing.Point(20, 181);
             registrationText.Name = "registrationText";
             registrationText.Size = new System.Drawing.Size(341, 20);
@@ -221,16 +218,16 @@ namespace GALDEVELHostClient
             buyNowButton.Text = "Buy Now";
             buyNowButton.UseVisualStyleBackColor = true;
             buyNowButton.Visible = false;
-            buyNowButton.Click += new System.EventHandler(button4_Click);
+            buyNowButton.Click += new System.EventHandler(buyNowButton_Click);
             AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(398, 244);
             Controls.Add(buyNowButton);
             Controls.Add(registrationText);
             Controls.Add(label5);
-            Controls.Add(button3);
-            Controls.Add(button2);
-            Controls.Add(button1);
+            Controls.Add(registerButton);
+            Controls.Add(closeButton);
+            Controls.Add(saveButton);
             Controls.Add(galdevelServerText);
             Controls.Add(label4);
             Controls.Add(panel1);
@@ -250,13 +247,13 @@ namespace GALDEVELHostClient
         /// Also stores the machine name, then registers. Registering writes password, pin and
         /// server a second time and closes the form.
         /// </summary>
-        void button1_Click(object sender, EventArgs e)
+        void saveButton_Click(object sender, EventArgs e)
         {
             updateConfiguration("client",Environment.MachineName);
             updateConfiguration("password",passwordText.Text);
             updateConfiguration("pin",pinText.Text);
             updateConfiguration("server",galdevelServerText.Text);
-            button3_Click(new Button(),new EventArgs());
+            registerButton_Click(new Button(),new EventArgs());
         }
         /// <summary>
         /// Each call decrypts the whole file, changes one element and encrypts it again. Several
@@ -267,9 +264,7 @@ namespace GALDEVELHostClient
             string xml = null;
             Common common = new Common();
             
-            #pragma warning disable 168
             Encryption encryption = new Encryption();
-            #pragma warning restore 168
             
             xml = String.Empty;
 
@@ -285,7 +280,6 @@ namespace GALDEVELHostClient
 
             if (!xml.Contains("<"+_node+">"))
             {
-                #pragma warning disable 168
                 int i = xml.IndexOf("<searchyourdesktop>");
                 // An index of 0 or -1 both fall through to building a new default document, to
                 // which the node is then added when it is not one of the defaults.
@@ -311,7 +305,6 @@ namespace GALDEVELHostClient
                         xml = xml.Insert(xml.IndexOf("<searchyourdesktop>") + 19, "\r\n\t\t<"+_node+"></"+_node+">");
                     }
                 }
-                #pragma warning restore 168
             }
             
             string s = common.getElementByTagName(xml, _node, "", "");
@@ -330,20 +323,16 @@ namespace GALDEVELHostClient
                 ((IDisposable)common).Dispose();
             }
 
-            if (encryption is IDisposable)
-            {
-                ((IDisposable)encryption).Dispose();
-            }
+            encryption.Dispose();
         }
         /// <summary>
         /// The settings are stored before the request, so the file holds what is about to be sent.
         /// </summary>
-        void button3_Click(object sender, EventArgs e)
+        void registerButton_Click(object sender, EventArgs e)
         {
             updateConfiguration("password",passwordText.Text);
             updateConfiguration("pin",pinText.Text);
             updateConfiguration("server",galdevelServerText.Text);
-            new Encryption();
             
             string request = "<dalritro><command>register</command><message>";
             string s = "<client>" + regPcText.Text + "</client>" +
@@ -373,14 +362,14 @@ namespace GALDEVELHostClient
             String text = "<textarea name='content'>" + request + "</textarea>";
             webRequest.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 5.1)";
             
-            byte[] byte1 = System.Text.Encoding.ASCII.GetBytes(text);
-            webRequest.ContentLength = byte1.Length;
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes(text);
+            webRequest.ContentLength = bytes.Length;
             System.IO.Stream stream = null;
             // A failed upload is swallowed here, and the dialog still goes on to read a response.
             try
             {
                 stream = webRequest.GetRequestStream();
-                stream.Write(byte1, 0, byte1.Length);
+                stream.Write(bytes, 0, bytes.Length);
                 stream.Flush();
                 stream.Close();
             }
@@ -388,36 +377,28 @@ namespace GALDEVELHostClient
             {
             }
             String ret = String.Empty;
-            #pragma warning disable 168
             // Either the response body or the exception message ends up in ret. The form closes
             // whatever the outcome.
             try
             {
                 System.IO.StreamReader reader = new
                     System.IO.StreamReader( webRequest.GetResponse().GetResponseStream());
-            #pragma warning restore 168
                 
                 ret = reader.ReadToEnd();
                 
-                if (reader is IDisposable)
-                {
-                    ((IDisposable)reader).Dispose();
-                }
-                
-                #pragma warning disable 168
+                reader.Dispose();
             }
             catch (Exception _e)
             {
                 ret = _e.Message;
             }
-            #pragma warning restore 168
             Close();
         }
         /// <summary>
         /// Opens the vendor page through the shell. A launch failure is ignored and the dialog
         /// stays open.
         /// </summary>
-        void button4_Click(object sender, EventArgs e)
+        void buyNowButton_Click(object sender, EventArgs e)
         {
             try
             {

@@ -30,7 +30,7 @@ namespace Dalritro.Tests
                 Find<TextBox>(form, "passwordText").Text = "s3cret";
                 Find<TextBox>(form, "galdevelServerText").Text = server;
 
-                Find<Button>(form, "button1").PerformClick();
+                Find<Button>(form, "saveButton").PerformClick();
 
                 Assert.Contains("<command>register</command><message><client>" + Environment.MachineName +
                     "</client><pin>1234</pin><password>s3cret</password></message>", galdevel.ReadLine());
@@ -58,7 +58,7 @@ namespace Dalritro.Tests
             Find<TextBox>(form, "pinText").Text = "1234";
             Find<TextBox>(form, "galdevelServerText").Text = "";
 
-            Find<Button>(form, "button1").PerformClick();
+            Find<Button>(form, "saveButton").PerformClick();
 
             Assert.True(form.IsDisposed);
             Assert.Contains("<pin>1234</pin>", new Encryption().decrypt(ClientXml, true));
