@@ -16,17 +16,17 @@ public class OutlookConnector
 		}
 		public string saveEmail(string _details)
 		{
-			Application objApp_Original = null;
+			Application objApp = null;
 			NameSpace olNamespace = null;
 			MAPIFolder oFolder = null;
 			string strRetPath = "";
 			string strSplitSaveBy = "---GALDEVEL---";
-			string strPI = "";
+			string strAttachment = "";
 			
 			try
 			{
-                objApp_Original = new Application();
-                olNamespace = objApp_Original.GetNamespace("MAPI");
+                objApp = new Application();
+                olNamespace = objApp.GetNamespace("MAPI");
                 olNamespace.Logon(null, null, false, false);
 				
 			}
@@ -37,12 +37,11 @@ public class OutlookConnector
 			}
 			object result = null;
 			Items Folderitems = null;
-			string mDate= null;
+			string strRequestDate = null;
 			
 			
-			string details = _details;
 			string strFolder = "";
-			if ((details.ToLower().Contains("/archives") == true))
+			if (_details.ToLower().Contains("/archives"))
 			{
 				try
 				{
@@ -52,7 +51,7 @@ public class OutlookConnector
 				{
 					try
 					{
-						Explorer expName = objApp_Original.ActiveExplorer();
+						Explorer expName = objApp.ActiveExplorer();
 						// If the public "Archives" folder cannot be opened, the first store of the
 						// session is used.
 						oFolder = expName.Session.Folders.GetFirst();
@@ -96,7 +95,7 @@ public class OutlookConnector
 			{
 				// An archives request walks the path after its Archives segment, any other the path
 				// after Inbox.
-				strFolder = details.ToLower().Contains("/archives") ? _details.Substring(details.ToLower().IndexOf("/archives") + 10) : _details.Substring((_details.IndexOf("/Inbox/") + 7));
+				strFolder = _details.ToLower().Contains("/archives") ? _details.Substring(_details.ToLower().IndexOf("/archives") + 10) : _details.Substring((_details.IndexOf("/Inbox/") + 7));
 			}
 			catch
 			{
@@ -135,19 +134,19 @@ public class OutlookConnector
 				strSubject = strSubject.Replace("RE: ", "");
 				
 				
-				strPI = _details.Substring(0,_details.IndexOf(strSplitSaveBy));
+				strAttachment = _details.Substring(0,_details.IndexOf(strSplitSaveBy));
 			try
 			{
 				// Text after the last " : " names the attachment to save.
-				strPI = strPI.Substring(strPI.LastIndexOf(" : ") + 3);
+				strAttachment = strAttachment.Substring(strAttachment.LastIndexOf(" : ") + 3);
 			}
 			catch
 			{
 			}
 			// A name containing "pi:" means no attachment, so the whole message is saved as HTML.
-			if(strPI.ToLower().Contains("pi:"))
+			if(strAttachment.ToLower().Contains("pi:"))
 			{
-				strPI = "";
+				strAttachment = "";
 			}
 				try
 				{
@@ -169,41 +168,39 @@ public class OutlookConnector
 					{
 						MailItem tItem = result as MailItem;
 						
-						var _with1 = tItem;
 						string strPlus1 = "";
 						string strMinus1 = "";
 						string strEmaildate = "";
 						try
 						{
-							DateTime CheckExists = _with1.ReceivedTime;
-							strEmaildate = Convert.ToString(_with1.ReceivedTime);
-							DateTime dEmail = Convert.ToDateTime(_details.Substring((_details.IndexOf(strSplitSaveBy) + strSplitSaveBy.Length)));
-							mDate = Convert.ToString(dEmail);
-							strMinus1 = Convert.ToString(dEmail.Subtract(TimeSpan.FromHours(1)));
-							strPlus1 = Convert.ToString(dEmail.AddHours(1));
+							strEmaildate = Convert.ToString(tItem.ReceivedTime);
+							DateTime dRequest = Convert.ToDateTime(_details.Substring((_details.IndexOf(strSplitSaveBy) + strSplitSaveBy.Length)));
+							strRequestDate = Convert.ToString(dRequest);
+							strMinus1 = Convert.ToString(dRequest.Subtract(TimeSpan.FromHours(1)));
+							strPlus1 = Convert.ToString(dRequest.AddHours(1));
 							
 
 	
-							if (_with1 != null)
+							if (tItem != null)
 							{
 								// Times are compared as strings in the current culture's format,
 								// and the request time or one hour either side is accepted. For a
 								// request of 10:00:00, only 09:00:00, 10:00:00 and 11:00:00 match,
 								// to the second.
-								if ((strEmaildate == mDate | strEmaildate == strMinus1 | strEmaildate == strPlus1))
+								if ((strEmaildate == strRequestDate | strEmaildate == strMinus1 | strEmaildate == strPlus1))
 								{
-									if(!String.IsNullOrEmpty(strPI))
+									if(!String.IsNullOrEmpty(strAttachment))
 									{
-										Attachments attchments = _with1.Attachments;
+										Attachments attachments = tItem.Attachments;
 										// Outlook collections are 1-based, so the index runs from
 										// 1 to Count.
-										for (int i = 1; i <= attchments.Count; i++) 
+										for (int i = 1; i <= attachments.Count; i++) 
 										{
 											try {
-												var att = (Attachment)attchments[i];
+												Attachment att = attachments[i];
 												// Attachment names are compared without regard to
 												// case.
-												if (strPI.ToLower() == att.FileName.ToLower())
+												if (strAttachment.ToLower() == att.FileName.ToLower())
 												{
 													strSaveAs = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Dalritro\GALDEVEL\" + att.FileName;
 													
@@ -255,22 +252,20 @@ public class OutlookConnector
 							string strPlus1 = "";
 							string strMinus1 = "";
 							string strEmaildate = "";
-							string CheckExists = "";
 							
 							if (tItem.Subject == strSubject)
 							{
-								CheckExists = Convert.ToString(tItem.ReceivedTime);
 								strEmaildate = Convert.ToString(tItem.ReceivedTime);
-								DateTime dEmail = Convert.ToDateTime(_details.Substring(_details.IndexOf(strSplitSaveBy) + strSplitSaveBy.Length));
-								mDate = Convert.ToString(dEmail);
-								strMinus1 = Convert.ToString(dEmail.Subtract(TimeSpan.FromHours(1)));
-								strPlus1 = Convert.ToString(dEmail.AddHours(1));
+								DateTime dRequest = Convert.ToDateTime(_details.Substring(_details.IndexOf(strSplitSaveBy) + strSplitSaveBy.Length));
+								strRequestDate = Convert.ToString(dRequest);
+								strMinus1 = Convert.ToString(dRequest.Subtract(TimeSpan.FromHours(1)));
+								strPlus1 = Convert.ToString(dRequest.AddHours(1));
 								
 
 								
 								if (tItem != null)
 								{
-									if ((strEmaildate == mDate | strEmaildate == strMinus1 | strEmaildate == strPlus1))
+									if ((strEmaildate == strRequestDate | strEmaildate == strMinus1 | strEmaildate == strPlus1))
 									{
 										tItem.SaveAs(strSaveAs, OlSaveAsType.olHTML);
 										strSubject = tItem.Subject;
@@ -298,7 +293,7 @@ public class OutlookConnector
 			finally
 			{
 				olNamespace = null;
-				objApp_Original = null;
+				objApp = null;
 				result = null;
 				oFolder = null;
 			}
