@@ -28,7 +28,6 @@ namespace Dalritro
 			String _uri, String _details)
 		{
 			Common _common = new Common();
-			Encryption _encrypt = new Encryption();
 			WordMangle _wm = new WordMangle();
 
 			string results = "";
@@ -53,11 +52,11 @@ namespace Dalritro
 				}
 			}
 
-			int _index2 = _user.IndexOf("\\");
-			if (_index2 > 0)
+			int _slashIndex = _user.IndexOf("\\");
+			if (_slashIndex > 0)
 			{
-				_domain = _user.Substring(0, _index2);
-				_user = _user.Remove(0, _index2 + 1);
+				_domain = _user.Substring(0, _slashIndex);
+				_user = _user.Remove(0, _slashIndex + 1);
 			}
 			Dalritro.MOSS.QueryService _ms;
 			string _query = "";
@@ -95,19 +94,19 @@ namespace Dalritro
 				}
 				// Each variant from mangle becomes one FREETEXT term, joined by OR with no OR
 				// after the last; an empty list leaves the WHERE clause with no phrase condition.
-				ArrayList _ar = _wm.mangle(_phrase);
+				ArrayList _variants = _wm.mangle(_phrase);
 				_phrase = "";
-				for (int _phi = 0; _phi < _ar.Count; _phi++)
+				for (int _phi = 0; _phi < _variants.Count; _phi++)
 				{
 					try
 					{
-						if (_phi != _ar.Count - 1)
+						if (_phi != _variants.Count - 1)
 						{
-							_phrase = _phrase + "FREETEXT(DEFAULTPROPERTIES,'\"" + _ar[_phi].ToString().Replace("'", "''") + "\"') OR ";
+							_phrase = _phrase + "FREETEXT(DEFAULTPROPERTIES,'\"" + _variants[_phi].ToString().Replace("'", "''") + "\"') OR ";
 						}
 						else
 						{
-							_phrase = _phrase + "FREETEXT(DEFAULTPROPERTIES,'\"" + _ar[_phi].ToString().Replace("'", "''") + "\"')";
+							_phrase = _phrase + "FREETEXT(DEFAULTPROPERTIES,'\"" + _variants[_phi].ToString().Replace("'", "''") + "\"')";
 						}
 					}
 					catch
@@ -265,7 +264,7 @@ namespace Dalritro
 						}
 						if (!_duplicate)
 						{
-							results = results + "<result>" + ((String)_mossResults[_ind]).ToString() + "</result>\r\n";
+							results = results + "<result>" + (String)_mossResults[_ind] + "</result>\r\n";
 							_resultURLs.Add(_res);
 						}
 					}
