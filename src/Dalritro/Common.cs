@@ -19,7 +19,7 @@ namespace Dalritro
     /// </summary>
     public System.Collections.ArrayList getElementsByTagName(string _xml, string _tag, string _attr, string _attrvalue)
     {
-      int startPos, space, end;
+      int startPos, tagClose, end;
       string restofxml, newxml, tagvalue;
       restofxml = _xml;
 
@@ -29,7 +29,7 @@ namespace Dalritro
       if(gate >= 0) {
           do{
             restofxml = restofxml.Remove(0, gate+1);
-            string TagName = restofxml.Substring(_tag.Length, 1);
+            string nextChar = restofxml.Substring(_tag.Length, 1);
             gate = restofxml.IndexOf("<" + _tag);
           }while(gate >= 0);
       
@@ -53,9 +53,9 @@ namespace Dalritro
 
             // Checks the character after the name so that a search for "item" does not also match
             // "<items" or "<item2".
-            string ChkTag = newxml.Substring(_tag.Length, 1);
+            string nextChar = newxml.Substring(_tag.Length, 1);
 
-            if (ChkTag == " " || ChkTag == ">")
+            if (nextChar == " " || nextChar == ">")
             {
                 
             
@@ -92,23 +92,23 @@ namespace Dalritro
                   {
                     int pos;
                     pos = tagvalue.IndexOf(_attrvalue);
-                    string str1;
+                    string delimiter;
                     if (pos >= 0)
                     {
                       // The character just before the value is taken as its delimiter, usually the
                       // quote. The value must then appear wrapped in that same character on both
                       // sides. For id="5" and value 5, the search below is for "5" in quotes, so a
                       // value of 55 does not match.
-                      str1 = tagvalue.Substring(pos - 1, 1);
+                      delimiter = tagvalue.Substring(pos - 1, 1);
                     }
                     else
-                      str1 = "";
-                    if (tagvalue.IndexOf(str1 + _attrvalue + str1) >= 0)
+                      delimiter = "";
+                    if (tagvalue.IndexOf(delimiter + _attrvalue + delimiter) >= 0)
                     {
                       // Cuts the attributes off, leaving only the content after the first '>'.
-                      space = tagvalue.IndexOf(">");
-                      if (space >= 0)
-                        tagvalue = tagvalue.Remove(0, space + 1);
+                      tagClose = tagvalue.IndexOf(">");
+                      if (tagClose >= 0)
+                        tagvalue = tagvalue.Remove(0, tagClose + 1);
 
                       // Cuts out the close tag, which is "</" plus the name plus ">", that is
                       // _tag.Length + 3 characters. A nested child's close tag is content and stays.
@@ -131,9 +131,9 @@ namespace Dalritro
                   {
                     // This is the same content extraction as above, done when only the attribute
                     // name has to be present.
-                    space = tagvalue.IndexOf(">");
-                    if (space >= 0)
-                      tagvalue = tagvalue.Remove(0, space + 1);
+                    tagClose = tagvalue.IndexOf(">");
+                    if (tagClose >= 0)
+                      tagvalue = tagvalue.Remove(0, tagClose + 1);
 
                     end = tagvalue.IndexOf("</" + _tag + ">");
                     if (end >= 0)
@@ -177,7 +177,7 @@ namespace Dalritro
     public ArrayList getAttributeValues(string _xml, string _tag, string _attr)
     {
       int start, startPos, end, pos;
-      string restofxml, tagvalue, seek = "";
+      string restofxml, tagvalue, quote = "";
       string xmlstr = _xml;
 
       int gate;
@@ -230,20 +230,20 @@ namespace Dalritro
                   pos = tagvalue.IndexOf("\"");
                   // A double quote within the first four characters after the name is taken as the
                   // delimiter, which allows for "=" and a few spaces. In every other case a single
-                  // quote is assumed. For ="7" the quote is at index 1, so seek is a double quote.
+                  // quote is assumed. For ="7" the quote is at index 1, so the quote is a double quote.
                   if (pos >= 0 && pos <= 3)
-                    seek = tagvalue.Substring(pos, 1);
+                    quote = tagvalue.Substring(pos, 1);
                   else
-                    seek = "'";
+                    quote = "'";
                   // Drops everything through the opening quote.
-                  start = tagvalue.IndexOf(seek);
+                  start = tagvalue.IndexOf(quote);
                   if (start >= 0)
                   {
                     tagvalue = tagvalue.Remove(0, start + 1);
                   }
                   // The next occurrence of the same quote closes the value, and everything from it
                   // on is removed. ="7" becomes 7.
-                  end = tagvalue.IndexOf(seek);
+                  end = tagvalue.IndexOf(quote);
                   if (end >= 0)
                   {
                     tagvalue = tagvalue.Remove(end, tagvalue.Length - end);
@@ -278,9 +278,8 @@ namespace Dalritro
       {
         return System.IO.File.ReadAllBytes(_filename);
       }
-      catch (Exception ex)
+      catch (Exception)
       {
-        string errorm = ex.Message;
         return new byte[1];
       }
     }

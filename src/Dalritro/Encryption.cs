@@ -56,7 +56,7 @@ namespace Dalritro
 			byte[] fileBytes = common.openFile(_string);
 			System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
 			string fileText = encoding.GetString(fileBytes);
-			IDisposable disposableCommon = (object) common as IDisposable;
+			IDisposable disposableCommon = common as IDisposable;
 			if (disposableCommon != null)
 			{
 				disposableCommon.Dispose();
